@@ -537,10 +537,9 @@ public class CarScript : MonoBehaviour {
 
     public static float Ease(float t, float b, float c, float d)
     {
-        // The result is clamped to c once t reaches d. c is the change, not an end position, so
-        // the result here leaves out b.
+        // The result is clamped to b + c, the end position, once t reaches d.
         if (t >= d)
-            return c;
+            return b + c;
 
         float s = c;
         t = t/d - 1;

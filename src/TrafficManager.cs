@@ -451,6 +451,7 @@ public class TrafficManager : MonoBehaviour
 			GameObject go = Instantiate(coinPrefab) as GameObject;
 			go.name = "COIN";
 			go.GetComponent<CoinScript>().manager = this;
+			go.GetComponent<CoinScript>().car = car.transform;
 			go.transform.parent = transform;
 			go.transform.position = new Vector3(1000, 1000, 1e10f);
 

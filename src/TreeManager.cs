@@ -95,12 +95,11 @@ public class TreeManager : MonoBehaviour
         {
             Vector3 pos = getTreePosition(true);
             int attempts = 10;
-            // Tries up to 10 rerolls to find a free spot; a tree may still be placed when they run
-            // out, since attempts stops at 0 and the break below is never reached.
-            while (searchTreePosition(pos) && attempts > 0)
+            // Tries up to 10 rerolls to find a free spot; when they all fail, attempts ends at -1
+            // and this side stops planting.
+            while (searchTreePosition(pos) && attempts-- > 0)
             {
                 pos = getTreePosition(true);
-                attempts--;
             }
 
             if (attempts < 0)
@@ -117,10 +116,9 @@ public class TreeManager : MonoBehaviour
         {
             Vector3 pos = getTreePosition(false);
             int attempts = 10;
-            while (searchTreePosition(pos) && attempts > 0)
+            while (searchTreePosition(pos) && attempts-- > 0)
             {
                 pos = getTreePosition(false);
-                attempts--;
             }
 
             if (attempts < 0)

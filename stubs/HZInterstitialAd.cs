@@ -1,0 +1,8 @@
+// Stand-in for the ad network's interstitial ads: no ad is ever available here.
+public static class HZInterstitialAd
+{
+    public static bool isAvailable(string tag)
+    {
+        return false;
+    }
+}

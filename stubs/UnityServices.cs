@@ -210,9 +210,10 @@ namespace UnityEngine
             {
                 body.Step();
                 Collider[] own = body.gameObject.GetComponentsInChildren<Collider>().Where(c => c.live).ToArray();
+                Collider[] others = live.Except(own).ToArray();
                 foreach (Collider mine in own)
                 {
-                    foreach (Collider other in live.Except(own).Where(o => Overlap(mine, o)))
+                    foreach (Collider other in others.Where(o => Overlap(mine, o)))
                     {
                         if (now.Add((mine, other)) && !touching.Contains((mine, other)))
                         {

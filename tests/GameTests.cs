@@ -462,21 +462,23 @@ public class GameTests
     {
         Scene scene = Fresh();
         TreeManager trees = Root(scene).Find("TreeManager").GetComponent<TreeManager>();
-        Vector3[] planted = InPlay<TreeDespawner>(trees).Select(t => t.transform.position).Where(p => p.x != 1000).ToArray();
+        // Trees out of play are parked at x = 1000.
+        Func<TreeDespawner[]> standing = () => trees.gameObject.GetComponentsInChildren<TreeDespawner>().Where(t => t.transform.position.x != 1000).ToArray();
+        Vector3[] planted = standing().Select(t => t.transform.position).ToArray();
         Assert.Contains(planted, p => p.x >= 20);
         Assert.Contains(planted, p => p.x <= -20);
         Assert.All(planted, p => Assert.True(p.z > scene.car.transform.position.z + 50));
         Assert.All(planted, p => Assert.Equal(1, planted.Count(q => Vector3.Distance(p, q) < 10)));
         EngineHost.Run(6.1f);
-        Assert.DoesNotContain(InPlay<TreeDespawner>(trees), t => planted.Contains(t.transform.position));
+        Assert.DoesNotContain(standing(), t => planted.Contains(t.transform.position));
 
         // Where every spot is taken, no tree is planted.
         GameObject wall = new GameObject("wall");
         wall.AddComponent<BoxCollider>().size = Vector3.one * 1000;
         wall.transform.position = scene.car.transform.position;
-        int count = InPlay<TreeDespawner>(trees).Count(t => t.transform.position.x != 1000);
+        int count = standing().Length;
         trees.plantTrees();
-        Assert.Equal(count, InPlay<TreeDespawner>(trees).Count(t => t.transform.position.x != 1000));
+        Assert.Equal(count, standing().Length);
     }
 
     [Fact]

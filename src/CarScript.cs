@@ -394,12 +394,13 @@ public class CarScript : MonoBehaviour {
         UIController.SetScore(score);
 
         var time = System.DateTime.Now;
-        // This compares only the day of the year, so the same calendar day one year later does not
-        // reset the daily record.
-        if (time.DayOfYear != UIController.DayOfRecord)
+        // The day is kept with its year, so the same calendar day one year later resets the daily
+        // record.
+        int day = time.Year * 1000 + time.DayOfYear;
+        if (day != UIController.DayOfRecord)
         {
             UIController.DailyRecord = score;
-            UIController.DayOfRecord = time.DayOfYear;
+            UIController.DayOfRecord = day;
         }
         else
         {

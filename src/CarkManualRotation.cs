@@ -22,11 +22,7 @@ public class CarkManualRotation : MonoBehaviour {
             RaycastHit hit;
             if (Physics.Raycast(UICamera.currentCamera.ScreenPointToRay(lastPos), out hit))
             {
-                if (hit.collider.gameObject.name == this.gameObject.name)
-                {
-                    isPressed = true;
-                }
-                    
+                isPressed = hit.collider.gameObject.name == this.gameObject.name;
             }
             else
             {

@@ -97,11 +97,12 @@ public class CarkiFelek : MonoBehaviour {
 			}
 			
             float t = 0;
-            float currentRotation = cark.transform.localRotation.z;
+            float currentRotation = cark.transform.localRotation.eulerAngles.z;
             float targetRotation = relativeRotation + targetValue + (fromButton ? 720 : 0);
             if (reverse)
             {
-                targetRotation += (360 - currentRotation);
+                // Turning back by the start angle as well brings the wheel to the segment's angle.
+                targetRotation += currentRotation;
 				targetRotation *= -1;
             }
             else

@@ -494,7 +494,11 @@ public class TrafficManager : MonoBehaviour
 
 		foreach (GameObject o in allCoins)
 		{
-			DeSpawnCoin(o);
+			// A taken coin still flying away goes back by itself when its flight ends.
+			if (!o.GetComponent<CoinScript>().IsInvoking("DeSpawn"))
+			{
+				DeSpawnCoin(o);
+			}
 		}
 
 		foreach (GameObject o in allBlockers)

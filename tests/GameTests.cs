@@ -206,6 +206,12 @@ public class GameTests
         Hit(scene, scene.traffic.SpawnCoin(), 2);
         Assert.Equal(3, UIController.Coin);
         Assert.Equal(3, UIController.TotalCoinCollected);
+
+        // Emptying the pools while a taken coin flies away returns it to its pool once.
+        scene.traffic.DeSpawnAll();
+        EngineHost.Run(2.1f);
+        GameObject[] coins = Enumerable.Range(0, scene.traffic.coinStackSize + 1).Select(i => scene.traffic.SpawnCoin()).ToArray();
+        Assert.Equal(coins.Length, coins.Distinct().Count());
     }
 
     [Fact]
@@ -251,7 +257,7 @@ public class GameTests
         Assert.Equal(13, UIController.AverageScore);
         Assert.Equal(3, UIController.HighScore);
         Assert.Equal(3, UIController.DailyRecord);
-        Assert.Equal(DateTime.Now.DayOfYear, UIController.DayOfRecord);
+        Assert.Equal(DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear, UIController.DayOfRecord);
         Assert.Equal(1, UIController.GameCountInSession);
         Assert.Equal(Math.Max(difficulty - 1, 0), TrafficManager.Difficulty);
         EngineHost.Frame();
@@ -264,7 +270,7 @@ public class GameTests
     public void TheDailyRecordKeepsTodaysBestAndStartsAgainOnAnotherDay()
     {
         Scene scene = EmptyRun();
-        UIController.DayOfRecord = DateTime.Now.DayOfYear;
+        UIController.DayOfRecord = DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear;
         UIController.DailyRecord = 100;
         Hit(scene, scene.traffic.SpawnCar());
         Assert.Equal(100, UIController.DailyRecord);
@@ -274,7 +280,7 @@ public class GameTests
         EngineHost.Run(1.5f);
         Hit(scene, scene.traffic.SpawnCar());
         Assert.Equal((int)scene.car.score, UIController.DailyRecord);
-        Assert.Equal(DateTime.Now.DayOfYear, UIController.DayOfRecord);
+        Assert.Equal(DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear, UIController.DayOfRecord);
     }
 
     [Fact]
@@ -408,6 +414,22 @@ public class GameTests
         Assert.False(scene.wheel.carkOpen);
         Assert.False(scene.wheel.popup.transform.Find("5").gameObject.activeSelf);
         Assert.False(scene.cark.rigidbody.isKinematic);
+
+        // A second spin turns on from where the wheel rests.
+        float rest = WheelAngle(scene);
+        scene.ui.Spin();
+        EngineHost.Frame();
+        Assert.True(Apart(WheelAngle(scene), rest) < 30);
+    }
+
+    static float WheelAngle(Scene scene)
+    {
+        return scene.cark.transform.localRotation.eulerAngles.z;
+    }
+
+    static float Apart(float a, float b)
+    {
+        return Math.Abs((a - b + 540) % 360 - 180);
     }
 
     [Fact]
@@ -421,6 +443,30 @@ public class GameTests
         EngineHost.Frame();
         Assert.True(scene.wheel.carkPlaying);
         Assert.True(scene.cark.rigidbody.isKinematic);
+
+        // A drag the other way from where the wheel rests lands on the forced prize's segment.
+        UIController.TotalGameCount = 4;
+        EngineHost.Run(10);
+        Program.Drag(0, -40);
+        EngineHost.Run(7);
+        Assert.True(scene.wheel.popup.transform.Find("5").gameObject.activeSelf);
+        Assert.True(Math.Min(Apart(WheelAngle(scene), 144), Apart(WheelAngle(scene), 125)) < 3);
+
+        // After a drag on the wheel, a drag pressed on another collider leaves the wheel alone.
+        EngineHost.Run(3);
+        Program.Drag(0, 2);
+        EngineHost.Frame();
+        GameObject button = new GameObject("button");
+        button.transform.position = new Vector3(300, -1000, 10);
+        button.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+        for (int i = 0; i <= 4; i++)
+        {
+            EngineHost.SetMouse(true, new Vector3(700, 240 + 10 * i, 0));
+            EngineHost.Frame();
+        }
+        EngineHost.SetMouse(false, new Vector3(700, 280, 0));
+        EngineHost.Frame();
+        Assert.False(scene.wheel.carkPlaying);
     }
 
     [Fact]

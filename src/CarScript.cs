@@ -86,8 +86,8 @@ public class CarScript : MonoBehaviour {
 
         // There is a one-in-six chance that difficulty restarts at 0. Otherwise it is capped at 2,
         // so a run never begins harder than level 2.
-        bool ISzadi = UnityEngine.Random.Range(0, 6) == 5;
-        TrafficManager.Difficulty = Mathf.Min(ISzadi ? 0 : 2, TrafficManager.Difficulty);
+        bool resetDifficulty = UnityEngine.Random.Range(0, 6) == 5;
+        TrafficManager.Difficulty = Mathf.Min(resetDifficulty ? 0 : 2, TrafficManager.Difficulty);
 
 
         TrafficManager.TrafficCount = 0;
@@ -120,8 +120,8 @@ public class CarScript : MonoBehaviour {
         startZ = transform.position.z;
         isDead = false;
 
-        bool ISzadi = UnityEngine.Random.Range(0, 6) == 5;
-        TrafficManager.Difficulty = Mathf.Min(ISzadi ? 0 : 2, TrafficManager.Difficulty);
+        bool resetDifficulty = UnityEngine.Random.Range(0, 6) == 5;
+        TrafficManager.Difficulty = Mathf.Min(resetDifficulty ? 0 : 2, TrafficManager.Difficulty);
 
         
 
@@ -316,7 +316,7 @@ public class CarScript : MonoBehaviour {
         powerUp = true;
         postPowerUp = true;
         shield.SetActive(true);
-        shield.renderer.material.color = new Color(1.0f, 1.0f, 1.0f, 0.4f);;
+        shield.renderer.material.color = new Color(1.0f, 1.0f, 1.0f, 0.4f);
         TweenAlpha.Begin(shield, powerupTime, 0.0f).method = UITweener.Method.EaseIn;
 
         powerUpDeltaTime = 0;
@@ -341,11 +341,11 @@ public class CarScript : MonoBehaviour {
             TweenPosition.Begin(col.gameObject, 0.5f, transform.position + Vector3.up * 10.0f + Vector3.right * 10.0f * side);
             TweenRotation.Begin(col.gameObject, 0.5f, Quaternion.Euler(0, 180, 180));
             col.gameObject.GetComponent<TrafficCar>().isDead = true;
-            GameObject goo = trafficManager.SpawnCoin();
-            goo.transform.position = col.transform.position;
+            GameObject coin = trafficManager.SpawnCoin();
+            coin.transform.position = col.transform.position;
             // The spawned coin is collected straight away, so the shield hit credits the coin with
             // the usual x2 rule.
-            CoinTrigger(goo.collider);
+            CoinTrigger(coin.collider);
 
             SoundManager.PlaySound("hit" + UnityEngine.Random.Range(1, 4).ToString(), 1.0f);
 
@@ -358,9 +358,9 @@ public class CarScript : MonoBehaviour {
             TweenPosition.Begin(col.gameObject, 1.0f, transform.position + Vector3.up * 20.0f + Vector3.right * 20.0f * side);
             TweenRotation.Begin(col.gameObject, 0.5f, Quaternion.Euler(0, 180, 180));
             col.gameObject.GetComponent<TrafficCar>().isDead = true;
-            GameObject goo = trafficManager.SpawnCoin();
-            goo.transform.position = col.transform.position;
-            CoinTrigger(goo.collider);
+            GameObject coin = trafficManager.SpawnCoin();
+            coin.transform.position = col.transform.position;
+            CoinTrigger(coin.collider);
 
             SoundManager.PlaySound("hit" + UnityEngine.Random.Range(1, 4).ToString(), 1.0f);
 
@@ -437,8 +437,6 @@ public class CarScript : MonoBehaviour {
         }
         else if (laneChanging)
         {
-            float target = lanes[currentLane] - carContainer.transform.position.x;
-            target = Mathf.Sign(target) * Mathf.Clamp(target, 2f, 3f);
             TweenPosition.Begin(gameObject, 0.5f, transform.position + Vector3.forward * currentSpeed * 0.3f).method = UITweener.Method.EaseOut;
             TweenPosition.Begin(col.gameObject, 0.5f, col.transform.position + Vector3.forward * currentSpeed * 0.4f).method = UITweener.Method.EaseOut;
         }
@@ -507,11 +505,9 @@ public class CarScript : MonoBehaviour {
     IEnumerator LaneChangeRotation(int ToTheRight)
     {
         float t = 0;
-        float currentRotation = carMesh.transform.localRotation.eulerAngles.z;
+        float currentRotation = 0;
         float targetRotation = rotationAngle * (ToTheRight > 0 ? 1 : -1);
 
-		t = 0;
-        currentRotation = 0;
         float relativelaneChangeTime = laneChangeTime + (laneChangeTime * 0.35f * (1 - ((currentSpeed - verticalMinSpeed) / verticalMaxSpeed)));
         // The roll takes 40% of the lane-change time going out, then holds for 40%, then takes 60%
         // coming back.

@@ -8,7 +8,7 @@ public class CarManager : MonoBehaviour {
     private static CarManager instance;
     [HideInInspector]public static string selectedCarInMenu = null;
     private Dictionary<string,PlayerCar> carList;
-    private string[] ameleList;
+    private string[] unlockOrder;
     public static string CurrentCar {
         // With nothing saved, the current car is "4x4".
         get { return PlayerPrefs.GetString("currentCar", "4x4"); }
@@ -46,7 +46,7 @@ public class CarManager : MonoBehaviour {
 
 
         // Order used by GetTargetCar; every name here must also be a key in carList.
-        ameleList = new[] {
+        unlockOrder = new[] {
             "4x4", "sedan", "station", "orange", "ute", "truck", "mail", "family", "cop", "tow", "dumptruck", "milk",
             "rubbish", "swat", "fire", "old1", "apc", "old2", "forklift", "troop"
         };
@@ -96,17 +96,17 @@ public class CarManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns the first locked car in ameleList after index 0. Returns null when none is locked.
+    /// Returns the first locked car in unlockOrder after index 0. Returns null when none is locked.
     /// </summary>
     public static string GetTargetCar() {
         int i = 1;
-        while (i < instance.ameleList.Length && !instance.carList[instance.ameleList[i]].isLocked) {
+        while (i < instance.unlockOrder.Length && !instance.carList[instance.unlockOrder[i]].isLocked) {
             i++;
         }
         if (i == instance.carList.Count) {
             return null;
         }
-        return instance.ameleList[i];
+        return instance.unlockOrder[i];
     }
 }
 
@@ -117,15 +117,12 @@ public class PlayerCar {
     public bool isNoAds;
     public bool isx2coin;
     public Color color;
-    /// <summary>
-    /// Arguments are stored in order as isLocked, coinPrice, realPrice, isNoAds, isx2coin, color.
-    /// </summary>
-    public PlayerCar(bool i, float c, float r, bool i1,bool i2, Color co) {
-        isLocked = i;
-        coinPrice = c;
-        realPrice = r;
-        isNoAds = i1;
-        isx2coin = i2;
-        color = co;
+    public PlayerCar(bool isLocked, float coinPrice, float realPrice, bool isNoAds,bool isx2coin, Color color) {
+        this.isLocked = isLocked;
+        this.coinPrice = coinPrice;
+        this.realPrice = realPrice;
+        this.isNoAds = isNoAds;
+        this.isx2coin = isx2coin;
+        this.color = color;
     }
 }

@@ -55,7 +55,7 @@ public class TrafficManager : MonoBehaviour
         }
         get
         {
-            return PlayerPrefs.GetInt("Difficulty", (int)1);
+            return PlayerPrefs.GetInt("Difficulty", 1);
         }
     }
 
@@ -279,12 +279,12 @@ public class TrafficManager : MonoBehaviour
 
                     Vector3 locatePos = leftCarPosition;
 
-					float destinationTime1 = (position.z - car.transform.position.z)/car.currentSpeed;
-					float traveledDistance1 = this.speed * destinationTime1;
+					float destinationTime = (position.z - car.transform.position.z)/car.currentSpeed;
+					float traveledDistance = this.speed * destinationTime;
 
                     locatePos.x = car.lanes[i];
 					locatePos.y = 2;
-					locatePos.z -= traveledDistance1 * 0.25f;
+					locatePos.z -= traveledDistance * 0.25f;
                     coin.transform.position = locatePos;
 
 
@@ -361,9 +361,7 @@ public class TrafficManager : MonoBehaviour
 			allTrafficCars.Add(go);
 			Debug.Log("traffic car stack not enough");
 		}
-		GameObject result = null;
-
-		result = carStack.Pop();
+		GameObject result = carStack.Pop();
 		result.GetComponent<TrafficCar>().Spawned();
 		return result;
 	}
@@ -399,9 +397,7 @@ public class TrafficManager : MonoBehaviour
 			allBlockers.Add(go);
 			Debug.Log("blocker stack not enough");
 		}
-		GameObject result = null;
-
-		result = blockerStack.Pop();
+		GameObject result = blockerStack.Pop();
 		result.GetComponent<TrafficCar>().Spawned();
 		return result;
 	}
@@ -427,9 +423,7 @@ public class TrafficManager : MonoBehaviour
 			allPowerUps.Add(go);
 			Debug.Log("powerup stack not enough");
 		}
-		GameObject result = null;
-
-		result = powerUpStack.Pop();
+		GameObject result = powerUpStack.Pop();
 		// The collider is switched back on because it may have been turned off while the object
 		// was out in play.
 		result.collider.enabled = true;
@@ -459,9 +453,7 @@ public class TrafficManager : MonoBehaviour
 			allCoins.Add(go);
 			Debug.Log("coin stack not enough");
 		}
-		GameObject result = null;
-
-		result = coinStack.Pop();
+		GameObject result = coinStack.Pop();
 		result.GetComponent<CoinScript>().Spawned();
 		result.collider.enabled = true;
 

@@ -186,9 +186,7 @@ public class TreeManager : MonoBehaviour
             go.GetComponent<TreeDespawner>().manager = this;
             treeStack.Push(go);
 		}
-		GameObject result = null;
-
-		result = treeStack.Pop();
+		GameObject result = treeStack.Pop();
         result.GetComponent<TreeDespawner>().Spawned();
 		return result;
 	}

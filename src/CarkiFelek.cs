@@ -200,27 +200,27 @@ public class CarkiFelek : MonoBehaviour {
 
     int CalculateCarkTarget()
     {
-        int target = UnityEngine.Random.Range(0, 100);
+        int roll = UnityEngine.Random.Range(0, 100);
 
         // The 5th and 10th game are forced to prizes 5 and 0. The count covers games already
         // finished.
         if (UIController.TotalGameCount == 4)
         {
-            target = 50;
+            roll = 50;
         }
         else if (UIController.TotalGameCount == 9)
         {
-            target = 10;
+            roll = 10;
         }
 
 
         // The odds are 20% tickets, 5% car, 12% for prize 3, 13% for prize 4, 5% for prize 5, 30%
         // for prize 6 and 15% for prize 7. Index 2 is never returned.
-        if (target >= 0 && target < 20)
+        if (roll >= 0 && roll < 20)
         {
             return 0;
         }
-        else if (target >= 20 && target < 25)
+        else if (roll >= 20 && roll < 25)
         {
             int i = 0;
             while (i < 5 && !CarManager.IsCarLocked(gift_cars[i]))
@@ -236,19 +236,19 @@ public class CarkiFelek : MonoBehaviour {
 
             return 1;
         }
-        else if (target >= 25 && target < 37)
+        else if (roll >= 25 && roll < 37)
         {
             return 3;
         }
-        else if (target >= 37 && target < 50)
+        else if (roll >= 37 && roll < 50)
         {
             return 4;
         }
-        else if (target >= 50 && target < 55)
+        else if (roll >= 50 && roll < 55)
         {
             return 5;
         }
-        else if (target >= 55 && target < 85)
+        else if (roll >= 55 && roll < 85)
         {
             return 6;
         }
